@@ -1,5 +1,7 @@
 using MAX.Core.DependencyInjection;
 using MAX.Core.Interfaces;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Store.Shops.Services;
 
 namespace Store.Shops
@@ -21,6 +23,9 @@ namespace Store.Shops
 
          public void Start(IServiceProvider serviceProvider)
         {
+            // The subsystem's root address is a setting; without one the client keeps its default.
+            var apiRoot = serviceProvider.GetRequiredService<IConfiguration>()["Shops:ShopApiRoot"];
+            if (!string.IsNullOrWhiteSpace(apiRoot)) serviceProvider.GetRequiredService<PddTokenClient>().ApiRoot = apiRoot;
         }                        
     }
 }

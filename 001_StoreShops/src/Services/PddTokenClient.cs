@@ -17,6 +17,11 @@ public sealed class PddTokenClient : IDisposable
     }
 
     /// <summary>
+    /// 子系统 open api 根地址，以 / 结尾；Startup 按配置 Shops:ShopApiRoot 设置。
+    /// </summary>
+    public string ApiRoot { get; set; } = "https://shop-api.example/prod-api/api/sys-api/system/open/api/shop/";
+
+    /// <summary>
     /// 按 mallId 拉取：返回 data 节点。
     /// </summary>
     public Task<JsonElement> GetToken(string mallId, CancellationToken ct)
@@ -40,8 +45,8 @@ public sealed class PddTokenClient : IDisposable
     /// </summary>
     private async Task<JsonElement> GetResult(string path, string property, CancellationToken ct)
     {
-        // 固化子系统根地址（不可配置）：所有接口共用 shop/ 基路由
-        var url = $"https://shop-api.example/prod-api/api/sys-api/system/open/api/shop/{path}";
+        // 子系统根地址取自 ApiRoot（可由配置 Shops:ShopApiRoot 设置）：所有接口共用 shop/ 基路由
+        var url = $"{ApiRoot}{path}";
 
         // 重试 1 次（共 2 次）：抖动 / 瞬断兜底；其他异常直接抛出
         var attempt = 0;

@@ -38,6 +38,24 @@ public sealed class ShopManagementService(IFreeSql db, ICurrentUser currentUser,
         return await tokenClient.GetToken(request.MallId, ct);
     }
 
+    /// <summary>
+    /// PDD authorisation rows of the bxx.shop shops the caller owns or is assigned, the same shops
+    /// GetPddToken allows, narrowed to ShopIds when given.
+    /// </summary>
+    public async Task<ShopPage<ShopClientInfo>> GetShopClientInfo(ShopClientSearchRequest request, CancellationToken ct = default)
+    {
+        RequestValidator.Validate(request);
+        ValidatePage(request.Page, request.PageSize);
+        var name = (await Actor()).UserName; var member = "," + name + ",";
+        var shopIds = await db.Select<PddShopEntity>().Where(s => s.ShopId != "" && (s.UserName == name || ("," + s.SubUserName + ",").Contains(member)))
+            .WhereIf(request.ShopIds != null, s => request.ShopIds.Contains(s.ShopId))
+            .Distinct().ToListAsync(s => s.ShopId, ct);
+        var query = db.Select<ShopApiAuthEntity>().Where(a => shopIds.Contains(a.ShopId));
+        var total = await query.CountAsync(ct);
+        var rows = await query.OrderByDescending(a => a.Id).Page(request.Page, request.PageSize).ToListAsync(ct);
+        return new ShopPage<ShopClientInfo>(rows.Select(new ShopMapper().ToClientInfo).ToList(), total);
+    }
+
     public async Task<ShopPage<ShopInfo>> GetAdminShops(ShopSearchRequest request, CancellationToken ct = default)
     {
         RequestValidator.Validate(request);

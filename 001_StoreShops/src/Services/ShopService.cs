@@ -24,12 +24,12 @@ public sealed class ShopService(IFreeSql db,ICurrentUser currentUser,IUserQueryS
 PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITransientDependency
 {
     private async Task<UserInfo> Actor(){if(!currentUser.IsAuthenticated||string.IsNullOrWhiteSpace(currentUser.UserName))throw new UnauthorizedAccessException("请先登录");return await users.GetUser(currentUser.UserName);}
-    private static void RequireAdmin(UserInfo actor){if(actor.SaLevel!=UserAdminLevel.主账号ID)throw new AppException("仅管理员可执行此操作");}
+    private static void RequireAdmin(UserInfo actor){if(actor.SaLevel!=UserAdminLevel.SuperAdmin)throw new AppException("仅管理员可执行此操作");}
     /// <summary>
     /// Main accounts and admins own under their own name. A sub-account acts for its parent, and a
     /// sub-account without one is an error.
     /// </summary>
-    private static string MainName(UserInfo actor){return actor.GroupId==UserGroup.主账号||actor.SaLevel==UserAdminLevel.主账号ID?actor.UserName:string.IsNullOrWhiteSpace(actor.ParentUserName)?throw new AppException("子账号缺少所属主账号"):actor.ParentUserName!;}
+    private static string MainName(UserInfo actor){return actor.GroupId==UserGroup.MainUser||actor.SaLevel==UserAdminLevel.SuperAdmin?actor.UserName:string.IsNullOrWhiteSpace(actor.ParentUserName)?throw new AppException("子账号缺少所属主账号"):actor.ParentUserName!;}
     /// <summary>
     /// Wrapping both the list and the name in commas makes the match whole-name only: ",ab," is not
     /// found in ",ab2,x,", so user "ab" never sees shops assigned to "ab2". The main account
@@ -53,7 +53,7 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
         // Names must be comma-separated with no empty items and no surrounding spaces, so "a,,b"
         // and "a, b" are both rejected. Each name must be a direct non-admin sub-account of the
         // owner.
-        foreach(var name in names.Split(',')){if(string.IsNullOrWhiteSpace(name)||name!=name.Trim())throw new ValidationException("分配账号须使用逗号分隔，不能包含空项或首尾空格");var user=await users.GetUser(name);if(user.ParentUserName!=owner||user.SaLevel==UserAdminLevel.主账号ID)throw new AppException("只能分配所属主账号的直属子账号");}
+        foreach(var name in names.Split(',')){if(string.IsNullOrWhiteSpace(name)||name!=name.Trim())throw new ValidationException("分配账号须使用逗号分隔，不能包含空项或首尾空格");var user=await users.GetUser(name);if(user.ParentUserName!=owner||user.SaLevel==UserAdminLevel.SuperAdmin)throw new AppException("只能分配所属主账号的直属子账号");}
     }
     public async Task<ShopPage<ShopDetailsInfo>> Search(ShopQueryRequest request,bool admin=false,bool selection=false,CancellationToken ct=default)
     {
@@ -71,10 +71,10 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
         if(!selection)await RefreshQuotas(items,ct);
         var expireSet=list.Select(s=>s.ShopId).Where(s=>!string.IsNullOrEmpty(s)).ToHashSet();
         // An empty id set skips the expiry lookup.
-        var expires=expireSet.Count==0?[]:await shops.FindExpiredShops(expireSet,ct);
+        var expires=expireSet.Count==0?[]:await shops.GetExpireTimes(expireSet.ToArray(),ct);
         // A shop is marked expired only when an expiry record exists and its time has passed.
         // Shops without a ShopId are never expired.
-        foreach(var item in items){var expire=expires.FirstOrDefault(e=>e.ShopId==item.ShopId);item.IsExpire=expire!=null&&expire.ExpireTime<=DateTime.Now;}
+        foreach(var item in items){var expire=expires.FirstOrDefault(e=>e.ShopId==item.ShopId);item.IsPointShopExpire=expire!=null&&expire.ExpireTime<=MAX.Core.Helpers.DateHelper.GetUnixTimestampInSeconds(DateTime.Now);}
         return new ShopPage<ShopDetailsInfo>(items,count);
     }
     public async Task<IReadOnlyList<ShopDetailsInfo>> ByLogin(LoginRequest request,CancellationToken ct){RequestValidator.Validate(request);var actor=await Actor();var list=await db.Select<ShopEntity>().Where(Scope(actor)).Where(s=>s.LoginName==request.LoginName).OrderBy(s=>s.Id).ToListAsync(ct);return list.Select(new ShopDetailsMapper().Map).ToList();}

@@ -100,5 +100,11 @@ namespace YourNamespace
         [Column(Name = "login_status2")]
         public string LoginStatus2 { get; set; }
 
+        /// <summary>
+        /// 使用状态
+        /// </summary>
+        [Column(Name = "used")]
+        public int Used { get; set; }
+
     }
 }

@@ -131,6 +131,6 @@ public class UserEntity
     [FreeSql.DataAnnotations.Column(Name = "sync_logistics_per_order")]
     public decimal? SyncLogisticsPerOrder { get; set; }
 
-    public bool IsMainUser => GroupId == UserGroup.CommonUser && string.IsNullOrWhiteSpace(ParentUserName);
+    public bool IsMainUser => GroupId == UserGroup.MainUser && string.IsNullOrWhiteSpace(ParentUserName);
     public bool IsOEMTenant => !string.IsNullOrWhiteSpace(OemId);
 }

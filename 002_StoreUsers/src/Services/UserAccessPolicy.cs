@@ -7,7 +7,7 @@ internal static class UserAccessPolicy
 {
     public static bool IsAdmin(UserEntity actor)
     {
-        return actor.SaLevel == UserAdminLevel.Admin;
+        return actor.SaLevel == UserAdminLevel.SuperAdmin;
     }
 
     public static bool Owns(UserEntity actor, UserEntity target)

@@ -57,14 +57,14 @@ public sealed class UserManagementService(
                     throw new MAX.Framework.Commons.AppException("只能查询自己的子账号", 403);
                 // Main users see only their own children. Children with the VisibleMainAccount
                 // level are hidden from them.
-                select = select.Where(u => u.ParentUserName == actor.UserName && (u.SaLevel == null || u.SaLevel != Contracts.Enums.UserAdminLevel.VisibleMainAccount));
+                select = select.Where(u => u.ParentUserName == actor.UserName && (u.SaLevel == null || u.SaLevel != Contracts.Enums.UserAdminLevel.SuperAdmin));
             }
         }
         else if (!UserAccessPolicy.IsAdmin(actor))
         {
             // Outside the sub-account list, a non-administrator sees their own row plus the
             // children that list would show.
-            select = select.Where(u => u.Id == actor.Id || (u.ParentUserName == actor.UserName && (u.SaLevel == null || u.SaLevel != Contracts.Enums.UserAdminLevel.VisibleMainAccount)));
+            select = select.Where(u => u.Id == actor.Id || (u.ParentUserName == actor.UserName && (u.SaLevel == null || u.SaLevel != Contracts.Enums.UserAdminLevel.SuperAdmin)));
         }
 
         // This parent filter is added on top of the scope above, so for non-administrators it can

@@ -15,7 +15,7 @@ namespace Store.Users.Entities
         [Column(Name = "shop_id")]
         public string ShopId { get; set; }
 
-        [Column(Name = "expire_time\u200C")]
+        [Column(Name = "expire_time")]
         public int ExpireTime { get; set; }
 
         [Column(Name = "add_time")]

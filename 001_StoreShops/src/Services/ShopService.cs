@@ -57,7 +57,7 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
     }
     public async Task<ShopPage<ShopDetailsInfo>> Search(ShopQueryRequest request,bool admin=false,bool selection=false,CancellationToken ct=default)
     {
-        MAX.Framework.Validation.RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var query=db.Select<ShopEntity>().Where(Scope(actor));
+        MAX.Framework.Validation.RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var query=db.Select<ShopEntity>().WhereIf(!admin,Scope(actor));
         if(admin){RequireAdmin(actor);if(request.UserNames!=null){Ids(request.UserNames);query.Where(s=>request.UserNames.Contains(s.UserName));}}
         query=query.WhereIf(request.MainName!=null,s=>s.UserName==request.MainName).WhereIf(request.LoginNames!=null,s=>request.LoginNames.Contains(s.LoginName))
         .WhereIf(request.LoginStatus!=null,s=>s.LoginStatus==request.LoginStatus).WhereIf(request.CookieStatus!=null,s=>s.Cookie2==request.CookieStatus).WhereIf(request.DataCompleteness!=null,s=>s.ShopId==request.DataCompleteness).WhereIf(request.ShopId!=null,s=>s.ShopId==request.ShopId)

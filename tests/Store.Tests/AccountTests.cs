@@ -14,6 +14,7 @@ public class AccountTests(HostFixture host)
     {
         var admin = await host.Admin();
         Assert.Equal(admin.UserName, (await admin.Ok("/User/GetUser")).GetProperty("userName").GetString());
+        Assert.Equal(0, (await admin.Ok("/v1/shop/GetShops", new { })).GetProperty("total").GetInt64());
         var response = await host.Factory.CreateClient().PostAsync("/auth/login", System.Net.Http.Json.JsonContent.Create(new { userName = admin.UserName, password = "wrong" }));
         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
         Assert.Equal(HttpStatusCode.Unauthorized, (await host.Factory.CreateClient().PostAsync("/User/GetUser", null)).StatusCode);

@@ -60,6 +60,10 @@ public sealed class MySqlOrm : IFreeSql
         return work(connection);
     }
 
+    /// <summary>The entity's table with every filter applied.</summary>
+    internal static IQueryable<T> Filtered<T>(DataConnection dc, IEnumerable<Expression<Func<T, bool>>> filters) where T : class =>
+        filters.Aggregate((IQueryable<T>)dc.GetTable<T>(), (query, filter) => query.Where(filter));
+
     private static MappingSchema CreateMapping()
     {
         var schema = new MappingSchema();
@@ -95,7 +99,6 @@ internal sealed class UnitOfWork(DataOptions options, Func<UnitOfWork, IFreeSql>
 {
     private DataConnection? connection;
     private IFreeSql? orm;
-    private bool committed;
 
     public IsolationLevel? IsolationLevel { get; set; }
 
@@ -113,16 +116,13 @@ internal sealed class UnitOfWork(DataOptions options, Func<UnitOfWork, IFreeSql>
         return Connection.Transaction!;
     }
 
-    public void Commit()
-    {
-        connection?.CommitTransaction();
-        committed = true;
-    }
+    public void Commit() => connection?.CommitTransaction();
 
     public void Dispose()
     {
         if (connection is null) return;
-        if (!committed && connection.Transaction is not null) connection.RollbackTransaction();
+        // A committed transaction is cleared, so only an open one is rolled back here.
+        if (connection.Transaction is not null) connection.RollbackTransaction();
         connection.Dispose();
         connection = null;
     }
@@ -157,11 +157,7 @@ internal sealed class Select<T>(MySqlOrm orm) : ISelect<T> where T : class
         return this;
     }
 
-    public ISelect<T> OrderBy(string sql)
-    {
-        orderings.Add((q, first) => first ? q.OrderBy(_ => Sql.Expr<double>(sql)) : ((IOrderedQueryable<T>)q).ThenBy(_ => Sql.Expr<double>(sql)));
-        return this;
-    }
+    public ISelect<T> OrderBy(string sql) => OrderBy(_ => Sql.Expr<double>(sql));
 
     public ISelect<T> OrderByDescending<TMember>(Expression<Func<T, TMember>> column)
     {
@@ -203,12 +199,7 @@ internal sealed class Select<T>(MySqlOrm orm) : ISelect<T> where T : class
             return AsyncExtensions.ToListAsync(distinct ? projected.Distinct() : projected, cancellationToken);
         });
 
-    private IQueryable<T> Filtered(DataConnection dc)
-    {
-        IQueryable<T> query = dc.GetTable<T>();
-        foreach (var filter in filters) query = query.Where(filter);
-        return query;
-    }
+    private IQueryable<T> Filtered(DataConnection dc) => MySqlOrm.Filtered(dc, filters);
 
     private IQueryable<T> Query(DataConnection dc)
     {
@@ -268,9 +259,7 @@ internal sealed class Update<T>(MySqlOrm orm) : IUpdate<T> where T : class
     {
         if (source is not null)
             return dc.UpdateAsync(source, (_, column) => columns is null || columns.Contains(column.MemberName), token: cancellationToken);
-        IQueryable<T> query = dc.GetTable<T>();
-        foreach (var filter in filters) query = query.Where(filter);
-        var update = query.AsUpdatable();
+        var update = MySqlOrm.Filtered(dc, filters).AsUpdatable();
         foreach (var setter in setters) update = setter(update);
         return update.UpdateAsync(cancellationToken);
     });
@@ -288,12 +277,8 @@ internal sealed class Delete<T>(MySqlOrm orm) : IDelete<T> where T : class
 
     public IDelete<T> WhereIf(bool condition, Expression<Func<T, bool>> predicate) => condition ? Where(predicate) : this;
 
-    public Task<int> ExecuteAffrowsAsync(CancellationToken cancellationToken = default) => orm.Run(dc =>
-    {
-        IQueryable<T> query = dc.GetTable<T>();
-        foreach (var filter in filters) query = query.Where(filter);
-        return query.DeleteAsync(cancellationToken);
-    });
+    public Task<int> ExecuteAffrowsAsync(CancellationToken cancellationToken = default) =>
+        orm.Run(dc => MySqlOrm.Filtered(dc, filters).DeleteAsync(cancellationToken));
 }
 
 internal sealed class InsertOrUpdate<T>(MySqlOrm orm) : IInsertOrUpdate<T> where T : class

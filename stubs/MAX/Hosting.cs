@@ -39,7 +39,8 @@ public static class ModuleHost
         ordered.ForEach(m => m.Initialize());
         var registrar = new ServiceRegistrar(services);
         ordered.ForEach(m => m.Register(registrar));
-        var types = ordered.Select(m => m.GetType().Assembly).Distinct().SelectMany(a => a.GetTypes())
+        var assemblies = ordered.Select(m => m.GetType().Assembly).Distinct().ToList();
+        var types = assemblies.SelectMany(a => a.GetTypes())
             .Where(t => t is { IsClass: true, IsAbstract: false, IsGenericTypeDefinition: false }).ToList();
 
         foreach (var type in types.Where(typeof(ITransientDependency).IsAssignableFrom))
@@ -71,7 +72,7 @@ public static class ModuleHost
         services.AddAuthorization();
 
         var mvc = services.AddControllers(o => o.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true);
-        foreach (var assembly in ordered.Select(m => m.GetType().Assembly).Distinct()) mvc.AddApplicationPart(assembly);
+        assemblies.ForEach(a => mvc.AddApplicationPart(a));
         services.AddApiVersioning(o =>
         {
             o.DefaultApiVersion = new ApiVersion(1, 0);

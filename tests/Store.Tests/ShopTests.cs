@@ -276,6 +276,7 @@ public class ShopTests(HostFixture host)
         var main = await host.Main(await host.Admin());
         var (_, apps) = await main.Post("/v1/shop/GetPddClients");
         Assert.Equal("client-1", apps.EnumerateArray().Single().GetProperty("clientId").GetString());
+        Assert.Equal("", apps.EnumerateArray().Single().GetProperty("clientSecret").GetString());
     }
 
     [Fact]

@@ -20,10 +20,12 @@ public sealed class ShopManagementService(IFreeSql db, ICurrentUser currentUser,
 {
     public async Task<IReadOnlyList<PddClientInfo>> GetPddClients()
     {
-        await Actor();
+        var actor = await Actor();
         var clients = configuration.GetSection("Shops:PddClients").Get<List<PddClientInfo>>() ?? [];
         if (clients.Count == 0 || clients.Any(c => string.IsNullOrWhiteSpace(c.ClientId) || string.IsNullOrWhiteSpace(c.ClientSecret) || string.IsNullOrWhiteSpace(c.RedirectUri)))
             throw new AppException("尚未完整配置拼多多应用信息", 2001);
+        // The app secret stays on the server: only an administrator reads it.
+        if (actor.SaLevel != UserAdminLevel.SuperAdmin) clients.ForEach(c => c.ClientSecret = "");
         return clients;
     }
 

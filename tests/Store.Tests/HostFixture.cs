@@ -55,11 +55,11 @@ public sealed class HostFixture : IAsyncLifetime
         return await command.ExecuteScalarAsync();
     }
 
-    /// <summary>An administrator account with a legacy stored password, signed in.</summary>
+    /// <summary>An administrator account with a legacy MD5 password, signed in.</summary>
     public async Task<Caller> Admin()
     {
         var name = Unique("adm");
-        await Sql("INSERT INTO wxxd.user (user_name, nick_name, password, group_id, sa_level, parent_user_name) VALUES (@p0, @p0, 'pw', 3, 1, '')", name);
+        await Sql("INSERT INTO wxxd.user (user_name, nick_name, password, group_id, sa_level, parent_user_name) VALUES (@p0, @p0, MD5('pw'), 3, 1, '')", name);
         return await SignIn(name, "pw");
     }
 

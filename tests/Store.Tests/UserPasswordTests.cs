@@ -6,7 +6,7 @@ namespace Store.Tests;
 public class UserPasswordTests
 {
     [Fact]
-    public void VerifiesIdentityHashAndLegacyTextAndRefusesWrongOrEmpty()
+    public void VerifiesIdentityHashAndLegacyDigestAndRefusesWrongOrEmpty()
     {
         var user = new UserEntity { UserName = "u" };
         user.Password = UserPassword.Hash(user, "secret");
@@ -15,8 +15,8 @@ public class UserPasswordTests
         Assert.False(UserPassword.Verify(user, ""));
 
         var legacy = new UserEntity { UserName = "old", Password = "e10adc3949ba59abbe56e057f20f883e" };
-        Assert.True(UserPassword.Verify(legacy, "e10adc3949ba59abbe56e057f20f883e"));
-        Assert.False(UserPassword.Verify(legacy, "123456"));
+        Assert.True(UserPassword.Verify(legacy, "123456"));
+        Assert.False(UserPassword.Verify(legacy, "e10adc3949ba59abbe56e057f20f883e"));
         Assert.False(UserPassword.Verify(new UserEntity { Password = "" }, "x"));
     }
 }

@@ -6,7 +6,7 @@ using Store.Users.Entities;
 namespace Store.Users.Services;
 
 /// <summary>
-/// 兼容 ASP.NET Core Identity 标准密文与历史 MD5 明文
+/// 兼容 ASP.NET Core Identity 标准密文与历史 MD5 摘要
 /// </summary>
 public static class UserPassword
 {
@@ -38,9 +38,9 @@ public static class UserPassword
             }
         }
 
-        // 历史 MD5 明文
+        // 历史 MD5 摘要：比较所给密码的十六进制 MD5
         return CryptographicOperations.FixedTimeEquals(
-            Encoding.UTF8.GetBytes(user.Password),
-            Encoding.UTF8.GetBytes(password));
+            Encoding.UTF8.GetBytes(user.Password.ToLowerInvariant()),
+            Encoding.UTF8.GetBytes(Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(password)))));
     }
 }

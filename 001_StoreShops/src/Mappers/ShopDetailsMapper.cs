@@ -1,7 +1,6 @@
 using Riok.Mapperly.Abstractions;
 using Store.Shops.Dtos;
 using Store.Shops.Entities;
-using YourNamespace;
 
 namespace Store.Shops.Mappers
 {

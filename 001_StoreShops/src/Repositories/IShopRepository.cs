@@ -1,9 +1,10 @@
 using Store.Users.Entities;
 using FreeSql;
+using Store.Shops.Entities;
 
 namespace Store.Shops.Repositories;
 /// <summary>共享 shop 查询接口。</summary>
-public interface IShopRepository : IBaseRepository<YourNamespace.ShopEntity>
+public interface IShopRepository : IBaseRepository<ShopEntity>
 {
     /// <summary>
     /// Synchronous single-shop lookup of the expiry time.

@@ -2,7 +2,6 @@ using FreeSql;
 using MAX.Core.DependencyInjection;
 using Store.Shops.Entities;
 using Store.Users.Entities;
-using YourNamespace;
 
 namespace Store.Shops.Repositories
 {

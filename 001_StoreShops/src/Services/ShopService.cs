@@ -18,7 +18,6 @@ using Store.Users.Contracts;
 using Store.Users.Contracts.Dtos;
 using Store.Users.Contracts.Enums;
 using Store.Users.Entities;
-using YourNamespace;
 
 public sealed class ShopService(IFreeSql db,ICurrentUser currentUser,IUserQueryService users,
 PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITransientDependency

@@ -1,4 +1,4 @@
-using YourNamespace;
+using Store.Shops.Entities;
 
 namespace Store.Users.Behaviors;
 

@@ -3,7 +3,7 @@ using MediatR;
 using MAX.Framework.Commons;
 using MAX.Framework.Mediation;
 using Store.Shops.Domain;
-using YourNamespace;
+using Store.Shops.Entities;
 
 namespace Store.Users.Behaviors;
 

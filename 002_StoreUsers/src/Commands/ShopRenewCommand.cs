@@ -2,7 +2,7 @@ using MediatR;
 using MAX.Core.Mediation;
 using MAX.Framework.Mediation;
 using MAX.Framework.Repository;
-using YourNamespace;
+using Store.Shops.Entities;
 using Store.Users.Behaviors;
 using Store.Users.Contracts.Dtos;
 using Store.Users.Dtos;

@@ -193,7 +193,7 @@ public sealed class UserManagementService(
         // of them still refers to it.
         var hasChild = await db.Select<UserEntity>().Where(u => u.ParentUserName == target.UserName).AnyAsync(ct);
         if (hasChild) throw new MAX.Framework.Commons.AppException("请先处理该账户的子账号");
-        var hasShop = await db.Select<YourNamespace.ShopEntity>().Where(s => s.UserName == target.UserName).AnyAsync(ct);
+        var hasShop = await db.Select<Store.Shops.Entities.ShopEntity>().Where(s => s.UserName == target.UserName).AnyAsync(ct);
         if (hasShop) throw new MAX.Framework.Commons.AppException("账户仍有关联店铺，不能删除");
         // The delete repeats the zero points and zero balance test in its WHERE clause, so the row
         // is removed only if those values still hold at the moment of deletion. A null balance

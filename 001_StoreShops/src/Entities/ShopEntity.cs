@@ -2,7 +2,7 @@ using System;
 using FreeSql.DataAnnotations;
 
 
-namespace YourNamespace
+namespace Store.Shops.Entities
 {
     /// <summary>
     /// Maps to table shop in schema wxxd. Column names below must match that table exactly, because

@@ -55,8 +55,8 @@ public sealed class UserManagementService(
             {
                 if (!string.IsNullOrWhiteSpace(parentUserName) && !string.Equals(parentUserName, actor.UserName, StringComparison.OrdinalIgnoreCase))
                     throw new MAX.Framework.Commons.AppException("只能查询自己的子账号", 403);
-                // Main users see only their own children. Children with the VisibleMainAccount
-                // level are hidden from them.
+                // Main users see only their own children. Children with the administrator level
+                // are hidden from them.
                 select = select.Where(u => u.ParentUserName == actor.UserName && (u.SaLevel == null || u.SaLevel != Contracts.Enums.UserAdminLevel.SuperAdmin));
             }
         }

@@ -10,10 +10,6 @@ public enum UserGroup : byte
     /// </summary>
     MainUser = 3,
 
-    CommonUser = MainUser,
-
-    主账号 = MainUser,
-
     /// <summary>
     /// 子账号
     /// </summary>

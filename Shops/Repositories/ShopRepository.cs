@@ -34,7 +34,7 @@ namespace Store.Shops.Repositories
                 return DateTime.MinValue;
             }
             // ExpireTime is stored as Unix seconds, e.g. 1700000000 becomes 2023-11-14 22:13:20.
-            return MAX.Core.Helpers.DateHelper.ConvertFromUnixTimestampInSeconds((long)e.ExpireTime);
+            return MAX.Core.Helpers.DateHelper.ConvertFromUnixTimestampInSeconds(e.ExpireTime);
         }
     }
 }

@@ -56,7 +56,7 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
     }
     public async Task<ShopPage<ShopDetailsInfo>> Search(ShopQueryRequest request,bool admin=false,bool selection=false,CancellationToken ct=default)
     {
-        MAX.Framework.Validation.RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var query=db.Select<ShopEntity>().WhereIf(!admin,Scope(actor));
+        RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var query=db.Select<ShopEntity>().WhereIf(!admin,Scope(actor));
         if(admin){RequireAdmin(actor);if(request.UserNames!=null){Ids(request.UserNames);query.Where(s=>request.UserNames.Contains(s.UserName));}}
         query=query.WhereIf(request.MainName!=null,s=>s.UserName==request.MainName).WhereIf(request.LoginNames!=null,s=>request.LoginNames.Contains(s.LoginName))
         .WhereIf(request.LoginStatus!=null,s=>s.LoginStatus==request.LoginStatus).WhereIf(request.CookieStatus!=null,s=>s.Cookie2==request.CookieStatus).WhereIf(request.DataCompleteness!=null,s=>s.ShopId==request.DataCompleteness).WhereIf(request.ShopId!=null,s=>s.ShopId==request.ShopId)
@@ -118,7 +118,7 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
     /// A non-admin deletes only shops stored under its own name, so a sub-account deletes nothing
     /// of its parent's.
     /// </summary>
-    public async Task Delete(LoginRequest request,bool admin,CancellationToken ct){MAX.Framework.Validation.RequestValidator.Validate(request);var actor=await Actor();if(admin){RequireAdmin(actor);if(string.IsNullOrWhiteSpace(request.ShopUserName))throw new ValidationException("必须指定店铺所属账号");}var owner=admin?request.ShopUserName!:actor.UserName;var q=db.Delete<ShopEntity>().Where(s=>s.UserName==owner&&s.LoginName==request.LoginName).WhereIf(!string.IsNullOrEmpty(request.ShopId),s=>s.ShopId==request.ShopId);if(await q.ExecuteAffrowsAsync(ct)==0)throw new AppException("店铺不存在或无删除权限");}
+    public async Task Delete(LoginRequest request,bool admin,CancellationToken ct){RequestValidator.Validate(request);var actor=await Actor();if(admin){RequireAdmin(actor);if(string.IsNullOrWhiteSpace(request.ShopUserName))throw new ValidationException("必须指定店铺所属账号");}var owner=admin?request.ShopUserName!:actor.UserName;var q=db.Delete<ShopEntity>().Where(s=>s.UserName==owner&&s.LoginName==request.LoginName).WhereIf(!string.IsNullOrEmpty(request.ShopId),s=>s.ShopId==request.ShopId);if(await q.ExecuteAffrowsAsync(ct)==0)throw new AppException("店铺不存在或无删除权限");}
     private async Task RefreshQuotas(List<ShopDetailsInfo> shops,CancellationToken ct)
     {
         using var work=db.CreateUnitOfWork();work.IsolationLevel=IsolationLevel.Serializable;work.GetOrBeginTransaction();var orm=work.Orm;var month=DateTime.Now.Month;
@@ -131,8 +131,8 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
             // compared, so a row last set in the same month of an earlier year is not reset.
             if(q==null){q=new ShopQuotaEntity{ShopId=group.Key,ShopAccount=group.First().ShopAccount,AddProductMonth=month,AddProductRemaining=300};await orm.Insert(q).ExecuteAffrowsAsync(ct);}
             else if(q.AddProductMonth!=month){q.AddProductMonth=month;q.AddProductRemaining=300;await orm.Update<ShopQuotaEntity>().Where(x=>x.ShopId==group.Key).Set(x=>x.AddProductMonth,month).Set(x=>x.AddProductRemaining,300).ExecuteAffrowsAsync(ct);}
-            // The quota row is the source. Every shop row with this ShopId gets a copy, and line
-            // 96 mirrors it into the returned items.
+            // The quota row is the source. Every shop row with this ShopId gets a copy, and the loop
+            // below mirrors it into the returned items.
             await orm.Update<ShopEntity>().Where(s=>s.ShopId==group.Key).Set(s=>s.AddProductMonth,(byte)q.AddProductMonth).Set(s=>s.AddProductRemaining,q.AddProductRemaining).ExecuteAffrowsAsync(ct);
             foreach(var item in group){item.AddProductMonth=(byte)q.AddProductMonth;item.AddProductRemaining=q.AddProductRemaining;}
         }
@@ -188,7 +188,7 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
     }
     public async Task<ShopPage<OptimizeResultInfo>> OptimizeResults(OrderSearchRequest request,CancellationToken ct)
     {
-        MAX.Framework.Validation.RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var ids=await VisibleIds(actor,ct);var query=db.Select<OptimizeResultEntity>().Where(r=>ids.Contains(r.ShopId)).WhereIf(request.OrderIds!=null,r=>request.OrderIds!.Contains(r.OrderId));
+        RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var ids=await VisibleIds(actor,ct);var query=db.Select<OptimizeResultEntity>().Where(r=>ids.Contains(r.ShopId)).WhereIf(request.OrderIds!=null,r=>request.OrderIds!.Contains(r.OrderId));
         long count=request.NotCount?-1:await query.CountAsync(ct);var rows=await query.OrderByDescending(r=>r.Id).Page(request.Page,request.PageSize).ToListAsync(ct);return new ShopPage<OptimizeResultInfo>(rows.Select(new ShopDetailsMapper().Map).ToList(),count);
     }
     public async Task SaveOptimizeRemark(OptimizeRemarkRequest request,CancellationToken ct)
@@ -202,12 +202,12 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
     }
     public async Task<ShopPage<OptimizeRemarkInfo>> OptimizeRemarks(OrderSearchRequest request,CancellationToken ct)
     {
-        MAX.Framework.Validation.RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var ids=await VisibleIds(actor,ct);var query=db.Select<OptimizeRemarkEntity>().Where(r=>ids.Contains(r.ShopId)).WhereIf(request.OrderIds!=null,r=>request.OrderIds!.Contains(r.OrderId));
+        RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var ids=await VisibleIds(actor,ct);var query=db.Select<OptimizeRemarkEntity>().Where(r=>ids.Contains(r.ShopId)).WhereIf(request.OrderIds!=null,r=>request.OrderIds!.Contains(r.OrderId));
         long count=request.NotCount?-1:await query.CountAsync(ct);var rows=await query.OrderByDescending(r=>r.Id).Page(request.Page,request.PageSize).ToListAsync(ct);return new ShopPage<OptimizeRemarkInfo>(rows.Select(new ShopDetailsMapper().Map).ToList(),count);
     }
     public async Task<ShopPage<ShopInfo>> PddShops(ShopSearchRequest request,CancellationToken ct)
     {
-        MAX.Framework.Validation.RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var name=actor.UserName;var member=","+name+",";
+        RequestValidator.Validate(request);Page(request.Page,request.PageSize);var actor=await Actor();var name=actor.UserName;var member=","+name+",";
         var q=db.Select<PddLoginShopEntity>().Where(s=>s.UserName==name||("," +s.SubUserName+",").Contains(member))
         .WhereIf(!string.IsNullOrEmpty(request.SearchId),s=>s.ShopId.Contains(request.SearchId!)).WhereIf(!string.IsNullOrEmpty(request.SearchUserName),s=>s.UserName.Contains(request.SearchUserName!))
         .WhereIf(!string.IsNullOrEmpty(request.SearchLoginName),s=>s.LoginName.Contains(request.SearchLoginName!)).WhereIf(!string.IsNullOrEmpty(request.SearchName),s=>s.ShopAccount.Contains(request.SearchName!))
@@ -244,7 +244,7 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
         var q=db.Delete<PddLoginShopEntity>().Where(s=>s.UserName==actor.UserName&&s.LoginName==request.LoginName).WhereIf(!string.IsNullOrEmpty(request.ShopId),s=>s.ShopId==request.ShopId);
         if(await q.ExecuteAffrowsAsync(ct)==0)throw new AppException("店铺不存在或无删除权限");
     }
-    public async Task<JsonElement> ShopToken(ShopIdRequest request,CancellationToken ct){MAX.Framework.Validation.RequestValidator.Validate(request);var actor=await Actor();await RequireShop(db,actor,request.ShopId,ct);return await tokens.GetShopToken(request.ShopId,ct);}
+    public async Task<JsonElement> ShopToken(ShopIdRequest request,CancellationToken ct){RequestValidator.Validate(request);var actor=await Actor();await RequireShop(db,actor,request.ShopId,ct);return await tokens.GetShopToken(request.ShopId,ct);}
     public async Task<TokensInfo> TokenList(TokenRequest request,CancellationToken ct)
     {
         RequestValidator.Validate(request);if(request.DbId<=0)throw new ValidationException("缓存记录ID必须大于0");RequireAdmin(await Actor());
@@ -275,7 +275,7 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
     public async Task<ShopPage<WaybillInfo>> Waybills(WaybillSearchRequest request,bool allUsers,CancellationToken ct)
     {
         // Status values are limited to 0 (free), 1 (reserved) and 2 (used).
-        MAX.Framework.Validation.RequestValidator.Validate(request);Page(request.Page,request.PageSize);if(request.Status?.Any(s=>s<0||s>2)==true)throw new ValidationException("运单状态只能为0、1、2");var actor=await Actor();
+        RequestValidator.Validate(request);Page(request.Page,request.PageSize);if(request.Status?.Any(s=>s<0||s>2)==true)throw new ValidationException("运单状态只能为0、1、2");var actor=await Actor();
         // Searching across users requires admin rights and an explicit, non-empty order id list.
         if(allUsers){RequireAdmin(actor);if(request.OrderIds==null)throw new ValidationException("订单编号不能为空");Ids(request.OrderIds);}
         var q=db.Select<WaybillEntity>().WhereIf(!allUsers,w=>w.UserName==actor.UserName).WhereIf(request.Status!=null,w=>request.Status!.Contains(w.Status)).WhereIf(request.OrderIds!=null,w=>request.OrderIds!.Contains(w.OrderId));
@@ -339,7 +339,7 @@ PddTokenClient tokens,IConfiguration configuration,IShopRepository shops):ITrans
     }
     public async Task UseWaybill(WaybillUseRequest request,CancellationToken ct)
     {
-        // This transaction uses the default isolation level. The status-guarded update on line 262
+        // This transaction uses the default isolation level. The status-guarded update below
         // protects the transition instead.
         RequestValidator.Validate(request);var actor=await Actor();using var work=db.CreateUnitOfWork();work.GetOrBeginTransaction();var orm=work.Orm;await RequireShop(orm,actor,request.ShopId,ct);
         var row=await orm.Select<WaybillEntity>().Where(w=>w.UserName==actor.UserName&&w.OrderId==request.OrderId&&w.WaybillId==request.WaybillId).ForUpdate().FirstAsync(ct);

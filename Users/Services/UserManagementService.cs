@@ -75,7 +75,7 @@ public sealed class UserManagementService(
             select = select.Where(u => u.ParentUserName == parentName);
         }
         if (request.GroupId.HasValue)
-            select = select.Where(u => (int)u.GroupId == (int)request.GroupId.Value);
+            select = select.Where(u => u.GroupId == request.GroupId.Value);
 
         if (!string.IsNullOrWhiteSpace(request.Keyword))
         {

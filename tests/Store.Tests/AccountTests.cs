@@ -5,7 +5,7 @@ using Store.Users.Contracts;
 
 namespace Store.Tests;
 
-/// <summary>Jobs 1-15: accounts, ledgers, top-ups and shop renewal, over HTTP.</summary>
+/// <summary>The account jobs over HTTP: sign-in, accounts, ledgers, top-ups and shop renewal.</summary>
 [Collection(nameof(HostCollection))]
 public class AccountTests(HostFixture host)
 {

@@ -2,7 +2,7 @@ using System.Text.Json;
 
 namespace Store.Tests;
 
-/// <summary>Jobs 16-35 and 39: shops, quotas, waybills, order data, PDD and Weidian shops.</summary>
+/// <summary>The shop jobs: shops, quotas, waybills, order data, PDD and Weidian shops.</summary>
 [Collection(nameof(HostCollection))]
 public class ShopTests(HostFixture host)
 {

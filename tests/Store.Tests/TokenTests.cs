@@ -1,6 +1,6 @@
 namespace Store.Tests;
 
-/// <summary>Jobs 36-38: tokens from the shop subsystem stand-in (stubs/ShopApi/data.json).</summary>
+/// <summary>The token jobs, served by the shop subsystem stand-in (stubs/ShopApi/data.json).</summary>
 [Collection(nameof(HostCollection))]
 public class TokenTests(HostFixture host)
 {
